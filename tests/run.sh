@@ -10,16 +10,16 @@ trap 'kill $sql $upload' EXIT
 sleep 1
 passed=0 failed=0
 result() { if [ $? = 0 ]; then passed=$((passed + 1)); else failed=$((failed + 1)); echo "FAIL: $1"; fi; }
-ini='\BraroRex\BraroRex.ini' csv='\BraroRex\BraroRex.csv'
+ini='\BraroRex\BraroRex.ini' csv='\BraroRex\BraroRex.csv' program=$root/src/bin/Debug/net10.0/BraroRex
 # IniFile's rules: a line with no '=' and one with an empty key are skipped, the later value wins,
 # and an empty value drops a key until a later line sets it again.
 { printf '[BraroRex]\n=orphan\nToken=wrong\nSql=SELECT 1\nSql=\n'; cat "$root/src/BraroRex.ini"; } > "$ini"
-out=$("$root/src/bin/Debug/net10.0/BraroRex" 2>&1)
+out=$("$program" 2>&1)
 printf 'code,name,price\n"A1","Bolt, ""large""","1.5"\n"B2","Käse","2.25"\n"C3","","3.75"\n' | cmp -s - "$csv"; result export
 [ -z "$out" ] && cmp -s "$csv" up/7/products.csv && printf 'code,code\nname,name\nprice,price\n' | cmp -s - up/7/map.csv; result upload
 rm -rf up
 echo Token=wrong >> "$ini"
-out=$("$root/src/bin/Debug/net10.0/BraroRex" 2>&1)
+out=$("$program" 2>&1)
 [[ $out == *"StatusCode: 403"*"Wrong token" && ! -e up ]]; result 'wrong token'
 echo "$passed passed, $failed failed"
 [ $failed = 0 ]
