@@ -68,17 +68,17 @@ namespace BraroRex
 					// start for upload.
 					fs.Position = 0;
 					content.Add(new StreamContent(fs), "products", "products.csv");
-					var task = httpClient.PostAsync(iniFile.Read("Uri"), content);
-					task.Wait();
-					var task2 = task.Result.Content.ReadAsStringAsync();
-					task2.Wait();
+					var postTask = httpClient.PostAsync(iniFile.Read("Uri"), content);
+					postTask.Wait();
+					var readTask = postTask.Result.Content.ReadAsStringAsync();
+					readTask.Wait();
 
 					// Success needs both status 200 and a body of exactly "OK"; anything else
 					// prints the response.
-					if (task.Result.StatusCode != System.Net.HttpStatusCode.OK || task2.Result != "OK")
+					if (postTask.Result.StatusCode != System.Net.HttpStatusCode.OK || readTask.Result != "OK")
 					{
-						Console.WriteLine(task.Result.ToString());
-						Console.WriteLine(task2.Result);
+						Console.WriteLine(postTask.Result.ToString());
+						Console.WriteLine(readTask.Result);
 					}
 				}
 			}
